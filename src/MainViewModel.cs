@@ -109,7 +109,7 @@ public sealed class MainViewModel : ObservableObject
     /// <summary>
     /// The year is read on each access, not fixed at startup.
     /// </summary>
-    public string CopyrightText => $"Copyrigth by evdemex - 2008 bis {DateTime.Now.Year}";
+    public string CopyrightText => $"Copyright by evdemex - 2008 bis {DateTime.Now.Year}";
 
     public event EventHandler? RequestMinimize;
 
