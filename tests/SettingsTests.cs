@@ -6,16 +6,10 @@ namespace RedMLauncher.Tests;
 
 public sealed class SettingsTests
 {
-    private static SettingsService CreateSettingsService(out string path)
-    {
-        path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "settings.json");
-        return new SettingsService(path);
-    }
-
     [Fact]
     public async Task ChangeSettings_SavesAndShowsTheDialogsSettings()
     {
-        var settingsService = CreateSettingsService(out _);
+        var settingsService = new SettingsService(TestSupport.CreateSettingsPath());
         var settings = await settingsService.LoadAsync();
         Assert.Equal("RedM", settings.ThemeName);
         Assert.Equal("", settings.ServerName);
@@ -39,7 +33,8 @@ public sealed class SettingsTests
     [Fact]
     public async Task ChangeSettings_CancelledDialogSavesAndChangesNothing()
     {
-        var settingsService = CreateSettingsService(out var path);
+        var path = TestSupport.CreateSettingsPath();
+        var settingsService = new SettingsService(path);
         var settings = new LauncherSettings { ServerName = "Grenzland RP", RedMServerAddress = "127.0.0.1:30120" };
         var viewModel = TestSupport.CreateViewModel(settings, settingsService: settingsService, showSettingsDialog: _ => null);
 

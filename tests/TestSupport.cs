@@ -33,6 +33,11 @@ internal static class TestSupport
     public const string VersionUrl = "http://version.test/launcher/version.json";
 
     /// <summary>
+    /// A settings file path in a new, not yet created temporary folder.
+    /// </summary>
+    public static string CreateSettingsPath() => Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "settings.json");
+
+    /// <summary>
     /// Builds MainViewModel with the real services, as App does.
     /// </summary>
     public static MainViewModel CreateViewModel(
@@ -44,7 +49,7 @@ internal static class TestSupport
         var httpClient = new HttpClient(handler ?? new StubHandler(_ => throw new HttpRequestException("offline")));
         return new MainViewModel(
             settings,
-            settingsService ?? new SettingsService(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "settings.json")),
+            settingsService ?? new SettingsService(CreateSettingsPath()),
             new LauncherService(),
             new ServerInfoService(httpClient),
             new VersionCheckService(httpClient, VersionUrl),
